@@ -1,0 +1,87 @@
+using System;
+using System.Linq;
+using System.Numerics;
+using AnalogDevices.Csa.Evaluation.Devices.Parameters;
+using AnalogDevices.Csa.Evaluation.Devices.Sequences;
+using AnalogDevices.Csa.Evaluation.MemoryMap;
+using AnalogDevices.Csa.Evaluation.Control;
+using AnalogDevices.Csa.Exceptions;
+using AnalogDevices.Csa.Evaluation;
+using AnalogDevices.Csa.Transactions;
+
+namespace Chip.NanoDAC
+{
+	[ContextName("SoftwareLdac13")]
+	public class SoftwareLdacSequence13 : DeviceSequenceTransaction
+	{
+		protected override void DoInvoke()
+		{
+			var device = this.Context as NanoDACChip;
+			this.Init();
+			int channel = Int32.Parse(((Transaction)this).Name.Substring(13));
+
+			VirtualParameter<int>[] InR = device.DacRegisters;
+
+			IRegisterMap InternalR = device.MemoryMap.RegisterMaps.Where(p =>
+				p.Name.Equals("Internal_Registers")).FirstOrDefault();
+			IRegister SofwareLdacD = InternalR.Registers.Where(p =>
+				p.Name.Equals("DAC" + channel.ToString() + "_Software_LDAC")).FirstOrDefault();
+
+			UpdateInputRegisters(device);
+
+			if (device.SoftwareLdacBitmask || device.GenericID == "AD5676R_WLCSP")
+			{
+				SofwareLdacD = InternalR.Registers.Where(p =>
+					p.Name.Equals("Software_LDAC")).FirstOrDefault();
+
+				int singleDac_Software_LDAC_Data = 1 << channel;
+
+				DoWrite((int)SofwareLdacD.Address, singleDac_Software_LDAC_Data);
+			}
+			else
+				DoWrite((int)SofwareLdacD.Address, 0);
+
+			foreach (IDeviceParameter d in device.Parameters)
+			{
+				for (int i = 0; i < 16; i++)
+				{
+					if (d.Name.Equals("Input_Value_DAC" + channel.ToString()) && !d.IsDirty)
+					{
+						InR[channel].Data = Int32.Parse(d.Data.ToString());
+						break;
+					}
+				}
+			}
+		}
+
+		private void Init()
+		{
+			if (this.writeRegister == null)
+			{
+				this.writeRegister = TransactionManager.TransactionBroker.Create<WriteRegisterTransaction>();
+			}
+			this.writeRegister.Context = base.Context;
+		}
+
+		private void DoWrite(int address, BigInteger data)
+		{
+			this.writeRegister.Address = address;
+			this.writeRegister.Data = data;
+			TransactionManager.ExecuteTransaction(this.writeRegister);
+		}
+
+
+		private void UpdateInputRegisters(NanoDACChip chip)
+		{
+			DeviceSequenceTransaction seq = null;
+			if(!chip.Sequences.TryGetSequence(new DeviceSequenceId(1), out seq))
+			{
+				throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve sequence for NanoDAC");
+			}
+			TransactionManager.ExecuteTransaction(seq);
+			seq.TryThrow();
+		}
+
+		private WriteRegisterTransaction writeRegister;
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using Support.BlockGallery.Blocks.BaseBlocks;
+using AnalogDevices.Csa;
+using Support.BlockGallery.PropertyEditors;
+
+namespace Support.BlockGallery.Blocks.LogicBlocks.BlockClasses
+{
+  public class AndGate : UserDefinedBlock
+  {
+    public override Type PropertiesEditorType
+    {
+      get { return typeof(UserDefinedBlockPropertyEditor); }
+    }
+  }
+}

@@ -1,0 +1,10 @@
+using Support.BlockGallery.Blocks.BaseBlocks;
+using AnalogDevices.Csa;
+using Support.BlockGallery.PropertyEditors;
+
+namespace Support.BlockGallery.Blocks.LogicBlocks.BlockClasses
+{
+  public class XnorGate : UserDefinedBlock
+  {
+  }
+}

@@ -1,0 +1,17 @@
+using Support.BlockGallery.Blocks.BaseBlocks;
+using Support.BlockGallery.PropertyEditors;
+using System;
+
+namespace Support.BlockGallery.Blocks.CommonBlocks.BlockClasses
+{
+    /// <summary>
+    /// Current source block
+    /// </summary>
+    public class CurrentSource : UserDefinedBlock
+    {
+        /// <summary>
+        /// Controls the rendered appearance of the properties block
+        /// </summary>
+        public override Type PropertiesEditorType => typeof(UserDefinedBlockPropertyEditor);
+    }
+}
