@@ -12,7 +12,6 @@ using AnalogDevices.Csa.Hardware.Protocol;
 using AnalogDevices.Csa.Transactions;
 using System;
 using System.Linq;
-using System.Runtime.Remoting.Contexts;
 
 namespace Chip.NanoDAC
 {
