@@ -114,7 +114,7 @@ namespace Example
                     var read = new ReadRegisterTransaction { Context = device, Address = (int)(long)Value(words[1]) };
                     TransactionManager.ExecuteTransaction(read);
                     read.TryThrow();
-                    Console.WriteLine($"{words[1]} = 0x{read.Result:X4}");
+                    Console.WriteLine($"{words[1]} = {read.Result} (0x{(long)read.Result:X4})");
                     break;
                 case "write":
                     var write = new WriteRegisterTransaction { Context = device, Address = (int)(long)Value(words[1]), Data = (long)Value(words[2]) };

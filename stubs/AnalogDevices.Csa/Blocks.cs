@@ -139,23 +139,7 @@ namespace AnalogDevices.Csa.Evaluation.Devices
 
         public IReadOnlyList<BlockPort> Ports => this.ports;
 
-        public List<object> Properties { get; } = new List<object>();
-
-        public XElement Serialize()
-        {
-            var info = new XElement("Block", new XAttribute("Type", this.GetType().FullName));
-            this.SerializeBlockInformation(info);
-            return info;
-        }
-
-        public void Deserialize(XElement info) => this.DeserializeBlockInformation(info);
-
-        protected BlockProperty<T> AddProperty<T>(string name, T data)
-        {
-            var property = new BlockProperty<T>(name, data);
-            this.Properties.Add(property);
-            return property;
-        }
+        protected BlockProperty<T> AddProperty<T>(string name, T data) => new BlockProperty<T>(name, data);
 
         protected BlockPort AddPort(string name, BlockPortDirection direction, double x, double y)
         {
