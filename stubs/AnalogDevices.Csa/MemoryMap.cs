@@ -115,7 +115,7 @@ namespace AnalogDevices.Csa.Evaluation.MemoryMap.Standard
             get => this.data;
             set
             {
-                this.data = value;
+                this.data = this.Width > 0 ? value & ((BigInteger.One << this.Width) - 1) : value;
                 foreach (var bitField in this.BitFields.OfType<IBitFieldState>())
                 {
                     bitField.RaiseChanged();

@@ -77,7 +77,20 @@ namespace AnalogDevices.Csa.Hardware
             }
         }
 
-        private byte[] TakeResponse(int count) => this.responses.Count > 0 ? this.responses.Dequeue() : new byte[count];
+        /// <summary>
+        /// The next queued response, cut or padded with zeros to the bytes the transfer clocks in.
+        /// </summary>
+        private byte[] TakeResponse(int count)
+        {
+            var bytes = new byte[count];
+            if (this.responses.Count > 0)
+            {
+                var response = this.responses.Dequeue();
+                Array.Copy(response, bytes, Math.Min(count, response.Length));
+            }
+
+            return bytes;
+        }
 
         private static string Hex(IEnumerable<byte> bytes) => string.Join(" ", bytes.Select(b => b.ToString("X2")));
 

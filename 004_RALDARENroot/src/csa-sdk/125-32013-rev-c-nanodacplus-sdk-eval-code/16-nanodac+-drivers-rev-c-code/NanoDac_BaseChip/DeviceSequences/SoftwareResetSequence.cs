@@ -33,7 +33,7 @@ namespace Chip.NanoDAC
 
             var dac = chip.DacRegisters;
 
-            (chip.Parameters.Where(p => p.Name.Equals("Internal_Ref_En")).FirstOrDefault() as BitField<int>).Data = 0;
+            (chip.Parameters.Where(p => p.Name.Equals("Internal_Ref_En")).FirstOrDefault() as BitField<int>)?.Data = 0;
 
             if (chip.Parameters.Where(p => p.Name.Equals("Software_Reset_Word")).FirstOrDefault() != null)
             {  //NanoDAC and NanoDAC+
