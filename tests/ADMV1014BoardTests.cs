@@ -62,7 +62,7 @@ namespace Tests
             read.TryThrow();
 
             Assert.Equal(0x8091, (int)read.Result);
-            Assert.Equal(new[] { "SPI write 0x0FB011", "SPI write 0x000080", "SPI read 22 01" }, this.host.Controller.Log);
+            Assert.Equal(new[] { "SPI write 0x0FB011", "SPI write 0x000080", "SPI read 22 01 00" }, this.host.Controller.Log);
         }
 
         [Fact]
@@ -78,8 +78,8 @@ namespace Tests
             {
                 "SPI write 0x008120", "SPI write 0x010120", "SPI write 0x008123", "SPI write 0x010123",
                 "SPI write 0x008125", "SPI write 0x010123", "SPI write 0x008126", "SPI write 0x010126",
-                "SPI write 0x00008C", "SPI read 00 00", "SPI write 0x0CABAA",
-                "SPI write 0x000080", "SPI read 22 01",
+                "SPI write 0x00008C", "SPI read 00 00 00", "SPI write 0x0CABAA",
+                "SPI write 0x000080", "SPI read 22 01 00",
                 "SPI write 0x008123", "SPI write 0x010123", "SPI write 0x0CABAA",
                 "SPI write 0x0FB011", "SPI write 0x144723", "SPI write 0x16E4F9", "SPI write 0x0662AF"
             };
