@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Numerics;
 using AnalogDevices.Csa.Evaluation.Boards;
 using AnalogDevices.Csa.Evaluation.Chips;
 using AnalogDevices.Csa.Evaluation.Chips.CommonRegisters;
@@ -118,20 +119,34 @@ namespace AnalogDevices.Csa.Evaluation.Chips.Standard
         {
             foreach (var register in this.MemoryMap.Registers.Where(r => r.IsDirty).ToList())
             {
-                this.MemoryMap.RegisterController.WriteRegisters(register);
-                register.Clean();
+                this.WriteRegister(register);
             }
         }
 
-        internal void ReadAllRegisters()
+        internal void ReadAllRegisters() => this.ReadRegisters(this.MemoryMap.Registers.ToArray());
+
+        /// <summary>
+        /// Writes a register through the controller and marks it in step with the chip.
+        /// </summary>
+        internal void WriteRegister(Register register)
         {
-            var registers = this.MemoryMap.Registers.ToArray();
+            this.MemoryMap.RegisterController.WriteRegisters(register);
+            register.Clean();
+        }
+
+        /// <summary>
+        /// Reads registers through the controller into the memory map and marks them in step with the chip.
+        /// </summary>
+        internal BigInteger[] ReadRegisters(params Register[] registers)
+        {
             var values = this.MemoryMap.RegisterController.ReadRegisters(registers);
             for (int i = 0; i < registers.Length; i++)
             {
                 registers[i].Data = values[i];
                 registers[i].Clean();
             }
+
+            return values;
         }
     }
 
@@ -222,10 +237,7 @@ namespace AnalogDevices.Csa.PluginSupport
     {
         public BindingSupport(DeviceBase device)
         {
-            this.Device = device;
         }
-
-        public DeviceBase Device { get; }
     }
 
     public class VirtualParameterSupport

@@ -190,10 +190,9 @@ namespace AnalogDevices.Csa.Objects
 
         public void CreateBinding(IDeviceParameter target, IDeviceParameter source, ActionConverter converter)
         {
-            var binding = new Binding(target, source);
+            var binding = new Binding(target, source, converter);
             source.DataChanged += (s, e) => binding.Run(converter.SourceChanged);
             target.DataChanged += (s, e) => binding.Run(converter.TargetChanged);
-            binding.Refresh = () => binding.Run(converter.SourceChanged);
             this.bindings.Add(binding);
         }
 
@@ -201,7 +200,7 @@ namespace AnalogDevices.Csa.Objects
         {
             foreach (var binding in this.bindings.ToList())
             {
-                binding.Refresh();
+                binding.Run(binding.Converter.SourceChanged);
             }
         }
 
@@ -211,13 +210,14 @@ namespace AnalogDevices.Csa.Objects
             private readonly IDeviceParameter source;
             private bool running;
 
-            public Binding(IDeviceParameter target, IDeviceParameter source)
+            public Binding(IDeviceParameter target, IDeviceParameter source, ActionConverter converter)
             {
                 this.target = target;
                 this.source = source;
+                this.Converter = converter;
             }
 
-            public Action Refresh { get; set; }
+            public ActionConverter Converter { get; }
 
             public void Run(Action<IParameterData, IParameterData> action)
             {

@@ -36,14 +36,11 @@ namespace AnalogDevices.Csa.Evaluation.Chips.Standard
         public SpiRegisterControllerBase(bool duplexReadRequired, int addressWidth, int commandWidth, int payloadWidth)
         {
             this.DuplexReadRequired = duplexReadRequired;
-            this.AddressWidth = addressWidth;
             this.CommandWidth = commandWidth;
             this.PayloadWidth = payloadWidth;
         }
 
         protected bool DuplexReadRequired { get; }
-
-        protected int AddressWidth { get; }
 
         protected int CommandWidth { get; }
 
@@ -124,15 +121,9 @@ namespace AnalogDevices.Csa.Evaluation.Chips.Standard
         protected DynamicI2CRegisterController(bool msbFirst, int addressWidth, bool repeatedStartRead)
         {
             this.MsbFirst = msbFirst;
-            this.AddressWidth = addressWidth;
-            this.RepeatedStartRead = repeatedStartRead;
         }
 
         protected bool MsbFirst { get; }
-
-        protected int AddressWidth { get; }
-
-        protected bool RepeatedStartRead { get; }
 
         protected virtual BigInteger ProcessRawReadData(IRegister reg, byte[] bytes) =>
             new BigInteger(bytes, isUnsigned: true, isBigEndian: this.MsbFirst);

@@ -132,7 +132,7 @@ namespace AnalogDevices.Csa.Hardware
             {
                 var bits = this.BitsPerReadWord > 0 ? this.BitsPerReadWord : this.WriteBytes.Length * 8;
                 var word = new BigInteger(this.WriteBytes, isUnsigned: true) & ((BigInteger.One << bits) - 1);
-                this.controller.Log.Add("SPI write 0x" + word.ToString("X" + ((bits + 3) / 4)).TrimStart('0').PadLeft((bits + 3) / 4, '0'));
+                this.controller.Log.Add("SPI write 0x" + ((long)word).ToString("X" + ((bits + 3) / 4)));
             }
 
             /// <summary>

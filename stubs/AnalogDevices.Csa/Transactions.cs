@@ -97,20 +97,6 @@ namespace AnalogDevices.Csa.Evaluation.Control
     {
         protected StandardMemoryChip Chip => (StandardMemoryChip)this.Context;
 
-        protected BigInteger Read(Register register)
-        {
-            var data = this.Chip.MemoryMap.RegisterController.ReadRegisters(register)[0];
-            register.Data = data;
-            register.Clean();
-            return data;
-        }
-
-        protected void Write(Register register)
-        {
-            this.Chip.MemoryMap.RegisterController.WriteRegisters(register);
-            register.Clean();
-        }
-
         protected Register FindBitfieldRegister(string name)
         {
             var field = this.Chip.MemoryMap.Parameters[name];
@@ -128,7 +114,7 @@ namespace AnalogDevices.Csa.Evaluation.Control
         {
             var register = this.Chip.MemoryMap.FindRegister(this.Address);
             register.Data = this.Data;
-            this.Write(register);
+            this.Chip.WriteRegister(register);
         }
     }
 
@@ -138,7 +124,7 @@ namespace AnalogDevices.Csa.Evaluation.Control
 
         public BigInteger Result { get; private set; }
 
-        protected override void DoInvoke() => this.Result = this.Read(this.Chip.MemoryMap.FindRegister(this.Address));
+        protected override void DoInvoke() => this.Result = this.Chip.ReadRegisters(this.Chip.MemoryMap.FindRegister(this.Address))[0];
     }
 
     public class WriteBitfieldTransaction : RegisterTransaction
@@ -150,7 +136,7 @@ namespace AnalogDevices.Csa.Evaluation.Control
         protected override void DoInvoke()
         {
             this.Chip.MemoryMap.Parameters[this.BitfieldName].Data = this.Data;
-            this.Write(this.FindBitfieldRegister(this.BitfieldName));
+            this.Chip.WriteRegister(this.FindBitfieldRegister(this.BitfieldName));
         }
     }
 
@@ -162,7 +148,7 @@ namespace AnalogDevices.Csa.Evaluation.Control
 
         protected override void DoInvoke()
         {
-            this.Read(this.FindBitfieldRegister(this.BitfieldName));
+            this.Chip.ReadRegisters(this.FindBitfieldRegister(this.BitfieldName));
             this.Result = DataConversion.ToBigInteger(this.Chip.MemoryMap.Parameters[this.BitfieldName].Data);
         }
     }
@@ -301,9 +287,7 @@ namespace AnalogDevices.Csa.Evaluation.Devices.Sequences.Standard
         protected override void DoInvoke()
         {
             var chip = (StandardMemoryChip)this.Context;
-            var register = chip.MemoryMap.Registers.First(r => r.Name == this.Settings["Register"]);
-            chip.MemoryMap.RegisterController.WriteRegisters(register);
-            register.Clean();
+            chip.WriteRegister(chip.MemoryMap.Registers.First(r => r.Name == this.Settings["Register"]));
         }
     }
 
