@@ -25,7 +25,17 @@ namespace Example
 
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             var host = new EvaluationHost();
-            var board = host.LoadBoard(args[0]);
+            BoardBase board;
+            try
+            {
+                board = host.LoadBoard(args[0]);
+            }
+            catch (ArgumentException ex)
+            {
+                Console.Error.WriteLine("error: " + ex.Message);
+                return 2;
+            }
+
             DeviceBase device = board.Chips.FirstOrDefault() ?? (DeviceBase)board;
             Console.WriteLine($"{board.Name} loaded with {string.Join(", ", board.Chips.Select(c => c.Name))}; {device.Name} selected");
 
