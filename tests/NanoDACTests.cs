@@ -98,6 +98,16 @@ namespace Tests
         }
 
         [Fact]
+        public void InputShiftRegisterTakesEveryBitOfItsFields()
+        {
+            this.Load("EVAL-AD5686RSDZ");
+            var shiftRegister = this.chip.myInputShiftRegister;
+
+            Assert.Equal(3, shiftRegister.GetCommandValue(0x32, 0x1235));
+            Assert.Equal(0x1235, shiftRegister.DataWord.GetValue(0x32, 0x1235, 8, 16));
+        }
+
+        [Fact]
         public void CommandsRefusesACommandItDoesNotOffer()
         {
             this.Load("EVAL-AD5686RSDZ");

@@ -83,6 +83,7 @@ namespace Chip.NanoDAC
 			}
 			catch
 			{
+				throw;
 			}
 		}
 

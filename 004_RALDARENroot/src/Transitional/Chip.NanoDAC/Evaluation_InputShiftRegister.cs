@@ -8,7 +8,7 @@ namespace Chip.NanoDAC
 
             mask = CommandWord.GetMask(AddressWidth + DataWidth);
 
-            return ((((RegAddress << DataWidth) + RegData) & mask) >> (CommandWord.Offset + 1));
+            return ((((RegAddress << DataWidth) + RegData) & mask) >> CommandWord.Offset);
         }
 
         public InputShiftRegisterField CommandWord;
@@ -33,14 +33,14 @@ namespace Chip.NanoDAC
         public int GetMask(int SpiFrameLenght)
         {
             int mask = 0;
-            for (int i = 0; i < SpiFrameLenght - 1; i++)
+            for (int i = 0; i < SpiFrameLenght; i++)
             {
+                mask = mask << 1;
+
                 if (i < SpiFrameLenght - Offset && i >= SpiFrameLenght - Offset - Width)
                 {
                     mask += 1;
                 }
-
-                mask = mask << 1;
             }
 
             return mask;

@@ -59,6 +59,7 @@ namespace Chip.NanoDAC
             );
 
             TransactionManager.ExecuteTransaction(this.I2CWriter);         
+            this.I2CWriter.TryThrow();
         }
 
         public override BigInteger[] ReadRegisters(params IRegister[] registers)
