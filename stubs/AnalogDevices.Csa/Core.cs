@@ -161,6 +161,8 @@ namespace AnalogDevices.Csa.Validation
 
         public void ClearErrors() => this.Errors.Clear();
 
+        public void ClearErrors(string property) => this.Errors.RemoveAll(e => e.StartsWith(property + ": "));
+
         public void AddError(object source, string property, ValidationMessageCode code, string message)
         {
             this.Errors.Add($"{property}: {code}: {message}");

@@ -23,7 +23,7 @@ namespace Support.BlockGallery.Blocks.ConnectorBlocks.BlockClasses
       {
         if (value > 0 && value < 100)
         {
-          Validation.ClearErrors();
+          Validation.ClearErrors("Columns");
           SetPropertyValue(ref columns, value, "Columns");
         }
         else
@@ -40,7 +40,7 @@ namespace Support.BlockGallery.Blocks.ConnectorBlocks.BlockClasses
       {
         if (value > 0 && value < 100)
         {
-          Validation.ClearErrors();
+          Validation.ClearErrors("Rows");
           SetPropertyValue(ref rows, value, "Rows");
         }
         else
