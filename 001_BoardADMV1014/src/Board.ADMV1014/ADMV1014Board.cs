@@ -45,7 +45,7 @@ namespace Board.ADMV1014
                 {
                     ExecuteSetupSequence();
                 }
-                else if (Controller.AttachmentCategory == ControllerAttachmentCategory.IsStandardActiveController)
+                else if (s == null && Controller.AttachmentCategory == ControllerAttachmentCategory.IsStandardActiveController)
                 {
                     // Alternative method if H/W doesn't support IHardwareStateControl
                     ExecuteSetupSequence();
