@@ -22,7 +22,7 @@ namespace Chip.NanoDAC
             if (MyChip.updateMode.Data == MyChip.WriteToAndUpdateDacRegister.commandByte)
             {
                 string DacRegName = "";
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     DacRegName = "DAC" + i.ToString() + "_Input";
                     if (reg.Name.Equals(DacRegName, System.StringComparison.InvariantCultureIgnoreCase))

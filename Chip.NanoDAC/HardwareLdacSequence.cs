@@ -32,7 +32,7 @@ namespace Chip.NanoDAC
             DoWriteGpio();
             foreach (IDeviceParameter parameter in chip.Parameters)
             {
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     if (parameter.Name.Equals("Input_Value_DAC" + i.ToString()) && parameter.IsDirty == false)
                     {

@@ -19,11 +19,9 @@ namespace Chip.NanoDAC
     public class HardwareResetSequence : DeviceSequenceTransaction
     {
         WriteGpiosSequence writeGpios;
-        NanoDACChip myParentChip;
         protected override void DoInvoke()
         {
             var chip = Context as NanoDACChip;
-            myParentChip = Context as NanoDACChip;
             VirtualParameter<int>[] DacRegisters = chip.DacRegisters;
             Init();
             IDeviceParameter parameter = chip.Parameters.Where(p => p.Name.Equals("RESET")).FirstOrDefault();
@@ -48,7 +46,7 @@ namespace Chip.NanoDAC
             }
             foreach (IDeviceParameter p in chip.Parameters)
             {
-                for(int i = 0; i < 16; i++)
+                for(int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     if(p.Name.Equals("Input_Value_DAC"+ i.ToString()))
                     {

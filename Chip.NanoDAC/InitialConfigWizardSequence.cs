@@ -74,7 +74,7 @@ namespace Chip.NanoDAC
 			try
 			{
 				DeviceSequenceTransaction seq = null;
-				if (!chip.Sequences.TryGetSequence(new DeviceSequenceId(1U), out seq))
+				if (!chip.Sequences.TryGetSequence(DeviceSequenceId.UpdateAllInputRegisters, out seq))
 				{
 					throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve sequence for NanoDAC");
 				}

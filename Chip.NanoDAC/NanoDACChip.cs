@@ -84,8 +84,8 @@ namespace Chip.NanoDAC
 		public VirtualParameter<Int32> OutputGainIndicator;
 		public VirtualParameter<Int32> updateMode;
 		public VirtualParameter<Int32> OutputGainIndex;
-		public VirtualParameter<Int32>[] DacRegisters = new VirtualParameter<int>[16];
-		public VirtualParameter<Boolean>[] LdacIdentifiers = new VirtualParameter<Boolean>[16];
+		public VirtualParameter<Int32>[] DacRegisters = new VirtualParameter<int>[NanoDACConstants.MaxChannels];
+		public VirtualParameter<Boolean>[] LdacIdentifiers = new VirtualParameter<Boolean>[NanoDACConstants.MaxChannels];
 		public List<VirtualParameter<Int32>> dacValues = new List<VirtualParameter<int>>();
 
 		public VirtualEnumerationValidator<Int32> CommandsValidator;
@@ -123,7 +123,7 @@ namespace Chip.NanoDAC
 			//Which categories of variables to show etc.
 			try
 			{
-				ParseFromSp1File();
+				ParseFromSpaceFile();
 			}
 			catch(Exception ex)
 			{
@@ -214,13 +214,13 @@ namespace Chip.NanoDAC
 			//Add device parameter used for the internal reference block
 			InternalParameters.Add(new VirtualParameter<Boolean>("showInternalReferenceBlock","showInternalReferenceBlock", showInternalReferenceBlock));
 
-			for (int i = 0; i < 16; i++)
+			for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
 			{
 				DacRegisters[i] = new VirtualParameter<Int32>("Dac" + i.ToString(), "Dac" + i.ToString(), 0);
 				InternalParameters.Add(DacRegisters[i]);
 			}
 
-			for (int i = 0; i < 16; i++)
+			for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
 			{
 				LdacIdentifiers[i] = new VirtualParameter<bool>("Load DAC" + i.ToString(), "Load DAC" + i.ToString(), false);
 				InternalParameters.Add(LdacIdentifiers[i]);
@@ -242,10 +242,8 @@ namespace Chip.NanoDAC
 		///<summary>Setup UI for Application Panel</summary>
 		private void SetupChannelsUI()
 		{
-			var groupNames = new List<string> { "" };
-
 			//To match the name's used to reference the controller block
-			groupNames = new List<string>
+			var groupNames = new List<string>
 			{
                 //8 Channel
                 "Channels 0-3",
@@ -355,11 +353,11 @@ namespace Chip.NanoDAC
 
 		#region SPACE File operations
 		///<summary>Parses parameters from Space file and assigns them to Chip Parameters.</summary>
-		private void ParseFromSp1File()
+		private void ParseFromSpaceFile()
 		{
 			SetupVisiblePorts();
 
-			XmlNodeList Parameters = FindXmlNodeInSp1File("Parameters/Parameter");
+			XmlNodeList Parameters = FindXmlNodeInSpaceFile("Parameters/Parameter");
 
 			SetupParameters(Parameters);
 		}
@@ -368,8 +366,6 @@ namespace Chip.NanoDAC
 		{
 			string name;
 			string value;
-
-			XmlDocument xmlDoc = new XmlDocument();
 
 			foreach (XmlNode node in myParameters)
 			{
@@ -468,7 +464,7 @@ namespace Chip.NanoDAC
 		}
 
 		///<summary>Returns XmlNodeList from Space file based on specified chain.</summary>
-		private XmlNodeList FindXmlNodeInSp1File(string nodeAddress)
+		private XmlNodeList FindXmlNodeInSpaceFile(string nodeAddress)
 		{
 			XmlDocument xmlDoc = new XmlDocument();
 

@@ -37,8 +37,7 @@ namespace Chip.NanoDAC
 
             foreach (var reg in registers)
             {
-                var reg1 = (Register)reg;
-                byte[] DataPacketToWrite = myDataToWrite.getDataPacketToWrite(reg1);
+                byte[] DataPacketToWrite = myDataToWrite.getDataPacketToWrite((Register)reg);
                 if (MsbFirst)
                 {
                     Array.Reverse(DataPacketToWrite);
@@ -74,13 +73,13 @@ namespace Chip.NanoDAC
             {
                 if ((reg.Address & 0xF0) == 0x10)
                 {
-                    var regAddressType = (int)(reg.Address & 0x0F);
-                    var value = 0x90 | regAddressType;
-                    var readbackData2 = new byte[] { (byte)value, 0, 0 };
+                    var dacAddress = reg.Address & 0x0F;
+                    var value = 0x90 | dacAddress;
+                    var readbackCommand = new byte[] { (byte)value, 0, 0 };
 
                     this.I2CWriter.TryConfigure<II2CWriteReadHandler>(
                         i2c => i2c.ReadCount = 0,
-                        i2c => i2c.WriteBytes = readbackData2,
+                        i2c => i2c.WriteBytes = readbackCommand,
                         i2c => i2c.WriteCount = 3
                     );
                     TransactionManager.ExecuteTransaction(this.I2CWriter);

@@ -63,7 +63,7 @@ namespace Chip.NanoDAC
                 {               //if it is a READ command and chip model is not AD5683, set READBACK mode
                     {
                         var selIndex = register.Address & 0x0F;
-                        int readbackCommandByte = ((int)0x90 << 16) | (selIndex << 16);
+                        int readbackCommandByte = (0x90 << 16) | (selIndex << 16);
                         byte[] readbackCommandByteArray = BitConverter.GetBytes(readbackCommandByte);
 
                         //... now send that command to the chip.

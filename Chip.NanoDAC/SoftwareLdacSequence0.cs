@@ -51,7 +51,7 @@ namespace Chip.NanoDAC
             // Update dac register parameter
             foreach (IDeviceParameter parameter in chip.Parameters)
             {
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     if (parameter.Name.Equals("Input_Value_DAC" + channel.ToString()) && !parameter.IsDirty)
                     {
@@ -82,7 +82,7 @@ namespace Chip.NanoDAC
         private void UpdateInputRegisters(NanoDACChip chip)
         {
             DeviceSequenceTransaction t = null;
-            if (!chip.Sequences.TryGetSequence(1, out t))
+            if (!chip.Sequences.TryGetSequence(DeviceSequenceId.UpdateAllInputRegisters, out t))
             {
                 throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve sequence for NanoDAC");
             }

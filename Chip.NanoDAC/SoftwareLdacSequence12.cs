@@ -18,36 +18,36 @@ namespace Chip.NanoDAC
 		{
 			var device = this.Context as NanoDACChip;
 			this.Init();
-			int channel = Int32.Parse(((Transaction)this).Name.Substring(13));
+			int channel = Int32.Parse(Name.Substring(13));
 
-			VirtualParameter<int>[] InR = device.DacRegisters;
+			VirtualParameter<int>[] dacRegisters = device.DacRegisters;
 
-			IRegisterMap InternalR = device.MemoryMap.RegisterMaps.Where(p =>
+			IRegisterMap internalRegisters = device.MemoryMap.RegisterMaps.Where(p =>
 				p.Name.Equals("Internal_Registers")).FirstOrDefault();
-			IRegister SofwareLdacD = InternalR.Registers.Where(p =>
+			IRegister softwareLdacRegister = internalRegisters.Registers.Where(p =>
 				p.Name.Equals("DAC" + channel.ToString() + "_Software_LDAC")).FirstOrDefault();
 
 			UpdateInputRegisters(device);
 
 			if (device.SoftwareLdacBitmask || device.GenericID == "AD5676R_WLCSP")
 			{
-				SofwareLdacD = InternalR.Registers.Where(p =>
+				softwareLdacRegister = internalRegisters.Registers.Where(p =>
 					p.Name.Equals("Software_LDAC")).FirstOrDefault();
 
 				int singleDac_Software_LDAC_Data = 1 << channel;
 
-				DoWrite((int)SofwareLdacD.Address, singleDac_Software_LDAC_Data);
+				DoWrite(softwareLdacRegister.Address, singleDac_Software_LDAC_Data);
 			}
 			else
-				DoWrite((int)SofwareLdacD.Address, 0);
+				DoWrite(softwareLdacRegister.Address, 0);
 
-			foreach (IDeviceParameter d in device.Parameters)
+			foreach (IDeviceParameter parameter in device.Parameters)
 			{
-				for (int i = 0; i < 16; i++)
+				for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
 				{
-					if (d.Name.Equals("Input_Value_DAC" + channel.ToString()) && !d.IsDirty)
+					if (parameter.Name.Equals("Input_Value_DAC" + channel.ToString()) && !parameter.IsDirty)
 					{
-						InR[channel].Data = Int32.Parse(d.Data.ToString());
+						dacRegisters[channel].Data = Int32.Parse(parameter.Data.ToString());
 						break;
 					}
 				}
@@ -74,7 +74,7 @@ namespace Chip.NanoDAC
 		private void UpdateInputRegisters(NanoDACChip chip)
 		{
 			DeviceSequenceTransaction seq = null;
-			if(!chip.Sequences.TryGetSequence(new DeviceSequenceId(1), out seq))
+			if(!chip.Sequences.TryGetSequence(DeviceSequenceId.UpdateAllInputRegisters, out seq))
 			{
 				throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve sequence for NanoDAC");
 			}

@@ -20,31 +20,31 @@ namespace Chip.NanoDAC
             NanoDACChip chip = Context as NanoDACChip;
             Init();
             int channel = int.Parse(Name.Substring(13));
-            var inputRegisters = chip.DacRegisters;
-            var dac011RemapVirtualRegisterMap = chip.MemoryMap.RegisterMaps.Where(p => p.Name.Equals("Internal_Registers")).FirstOrDefault();
-            var wr_DAC01_Software_LDAC_Register = dac011RemapVirtualRegisterMap.Registers.Where(p => p.Name.Equals("DAC" + channel + "_Software_LDAC")).FirstOrDefault();
+            var dacRegisters = chip.DacRegisters;
+            var internalRegisters = chip.MemoryMap.RegisterMaps.Where(p => p.Name.Equals("Internal_Registers")).FirstOrDefault();
+            var softwareLdacRegister = internalRegisters.Registers.Where(p => p.Name.Equals("DAC" + channel + "_Software_LDAC")).FirstOrDefault();
 
             UpdateInputRegisters(chip);
 
             if (chip.SoftwareLdacBitmask || chip.GenericID == "AD5676R_WLCSP")
             {
-                wr_DAC01_Software_LDAC_Register = dac011RemapVirtualRegisterMap.Registers.Where(p => p.Name.Equals("Software_LDAC")).FirstOrDefault();
+                softwareLdacRegister = internalRegisters.Registers.Where(p => p.Name.Equals("Software_LDAC")).FirstOrDefault();
                 int data = 1 << channel; //1<<2 = 100b (DAC2 select)
-                DoWrite(wr_DAC01_Software_LDAC_Register.Address, data);
+                DoWrite(softwareLdacRegister.Address, data);
             }
             else
             { //launch soft load
-                DoWrite(wr_DAC01_Software_LDAC_Register.Address, 0);
+                DoWrite(softwareLdacRegister.Address, 0);
             }
 
             //update GUI dac regs with input regs
             foreach (var item in chip.Parameters)
             {
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     if (item.Name.Equals("Input_Value_DAC" + channel) && !item.IsDirty)
                     {
-                        inputRegisters[channel].Data = int.Parse(item.Data.ToString());
+                        dacRegisters[channel].Data = int.Parse(item.Data.ToString());
                         break;
                     }
                 }

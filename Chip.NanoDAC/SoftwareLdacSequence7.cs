@@ -54,7 +54,7 @@ namespace Chip.NanoDAC
             // Set the value in External LDAC Regsiter
             foreach (var item in chip.Parameters)
             {
-                for (int j = 0; j < 16; j++)
+                for (int j = 0; j < NanoDACConstants.MaxChannels; j++)
                 {
                     if (item.Name.Equals("Input_Value_DAC" + channel) && item.IsDirty == false)
                     {

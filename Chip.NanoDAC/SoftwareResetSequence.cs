@@ -58,7 +58,7 @@ namespace Chip.NanoDAC
 
             foreach (var reg in chip.Parameters)
             {
-                for (int i = 0; i < 16; i++)
+                for (int i = 0; i < NanoDACConstants.MaxChannels; i++)
                 {
                     if (reg.Name.Equals("Input_Value_DAC" + i))
                     {

@@ -28,9 +28,8 @@ namespace Chip.NanoDAC
     {
         protected override void DoInvoke()
         {
-            IEvalConnector dms = null;
-            var chip = (StandardMemoryChip)Context;
-            Context.ResolveController(null, out dms);
+            IEvalConnector connector = null;
+            Context.ResolveController(null, out connector);
             ProtocolHandler gpioHandler = Context.LookupHandler(StandardHandlerId.GpioPortHandler);
             ProtocolHandler gpioDirHandler = Context.LookupHandler(StandardHandlerId.GpioPortDirection);
 
