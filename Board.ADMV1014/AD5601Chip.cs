@@ -44,11 +44,11 @@ namespace Board.ADMV1014
             // This parameter represents the DAC output voltage
             VirtualParameter<decimal> VCtrlVoltageParameter = new VirtualParameter<decimal>(Vctrl_VoltageID, Vctrl_VoltageID, 0.0m,
                 new VirtualRangeValidator<decimal>(0m, 3287.109375m), Widgets.EntryPointTextBox);
-            IDeviceParameter DBParameter = this.MemoryMap.Parameters["DataBits"];
-            InternalParameterBindings.CreateBinding(DBParameter,
+            IDeviceParameter dataBitsParameter = this.MemoryMap.Parameters["DataBits"];
+            InternalParameterBindings.CreateBinding(dataBitsParameter,
                 VCtrlVoltageParameter,
-                new ActionConverter((provider, consumer) => { byte writeVal = (byte)Math.Round(0.0775757575757575757575757576m * provider.GetData<decimal>(VCtrlVoltageParameter.UniqueId), MidpointRounding.ToEven); consumer.SetData(DBParameter.UniqueId, writeVal); },
-                    (provider, consumer) => { decimal writeVal = 12.890625m * provider.GetData<byte>(DBParameter.UniqueId); consumer.SetData(VCtrlVoltageParameter.UniqueId, writeVal); }));
+                new ActionConverter((provider, consumer) => { byte writeVal = (byte)Math.Round(0.0775757575757575757575757576m * provider.GetData<decimal>(VCtrlVoltageParameter.UniqueId), MidpointRounding.ToEven); consumer.SetData(dataBitsParameter.UniqueId, writeVal); },
+                    (provider, consumer) => { decimal writeVal = 12.890625m * provider.GetData<byte>(dataBitsParameter.UniqueId); consumer.SetData(VCtrlVoltageParameter.UniqueId, writeVal); }));
 
             // Add the parameter to the set of known chip specific parameters
             this.InternalParameters.Add(VCtrlVoltageParameter);

@@ -40,12 +40,12 @@ namespace Board.ADMV1014
             {
                 if (wasInitialized) return;
 
-                var s = sender as IHardwareStateControl;
-                if (s != null && s.CurrentState == HardwareState.IsOutputValidMeasured)
+                var stateControl = sender as IHardwareStateControl;
+                if (stateControl != null && stateControl.CurrentState == HardwareState.IsOutputValidMeasured)
                 {
                     ExecuteSetupSequence();
                 }
-                else if (s == null && Controller.AttachmentCategory == ControllerAttachmentCategory.IsStandardActiveController)
+                else if (stateControl == null && Controller.AttachmentCategory == ControllerAttachmentCategory.IsStandardActiveController)
                 {
                     // Alternative method if H/W doesn't support IHardwareStateControl
                     ExecuteSetupSequence();

@@ -98,15 +98,15 @@ namespace Chip.ADMV1014
         /// </returns>
         protected override Byte[] GetWriteCommandBytes(IRegister reg)
         {
-            var v = (BigInteger)( reg.Address << ( PayloadWidth + 1 ) ) | ((IBitElement)reg).Data << 1;
-            var b = v.ToByteArray();
+            var word = (BigInteger)( reg.Address << ( PayloadWidth + 1 ) ) | reg.Data << 1;
+            var bytes = word.ToByteArray();
 
-            if (b.GetOddParity() == 0)
+            if (bytes.GetOddParity() == 0)
             {
-                b[0] = (Byte)( b[0] | 1 );
+                bytes[0] = (Byte)( bytes[0] | 1 );
             }
 
-            return b;
+            return bytes;
         }
 
         #endregion

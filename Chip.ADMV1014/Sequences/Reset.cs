@@ -47,9 +47,6 @@ namespace Chip.ADMV1014.Sequences
 
       protected override void DoInvoke()
       {
-         // Grab the top-level device object from the context
-         var device = (StandardMemoryChip)Context;
-         
          // Initialize Transactions
          Init();
          
@@ -75,13 +72,13 @@ namespace Chip.ADMV1014.Sequences
          DoRawWrite(Reg6, Reg6LNACurrent_NO_OSC);
          
          var version = DoReadRegister(Reg0);
-         if (version == 0x8090)
+         if (version == Reg0DefaultParity_Version0)
          {
              DoWriteRegister(Reg0, Reg0DefaultReset_Version0);
              DoWriteRegister(Reg0, Reg0DefaultParity_Version0);
              DoRawWrite(Reg6, Reg6LNACurrent_NO_OSC);
          }
-         else if (version == 0x8091)
+         else if (version == Reg0DefaultParity_Version1)
          {
              DoWriteRegister(Reg0, Reg0DefaultReset_Version1);
              DoWriteRegister(Reg0, Reg0DefaultParity_Version1);
@@ -92,7 +89,7 @@ namespace Chip.ADMV1014.Sequences
              DoWriteRegister(Reg0, Reg0DefaultReset_Version2);
              DoWriteRegister(Reg0, Reg0DefaultParity_Version1);
          }
-         else if (version == 0x8093)
+         else if (version == Reg0DefaultParity_Version3)
          {
              DoWriteRegister(Reg0, Reg0DefaultReset_Version3);
              DoWriteRegister(Reg0, Reg0DefaultParity_Version3);
