@@ -157,7 +157,7 @@ namespace Support.BlockGallery.Blocks.BaseBlocks
             this.description = info.AttributeValue(nameof(this.Description), string.Empty);
             this.width = info.AttributeValue(nameof(this.DefaultWidth), 50.0);
             this.height = info.AttributeValue(nameof(this.DefaultHeight), 50.0);
-            this.ClickBehaviour = info.AttributeValue(nameof(this.ClickBehaviour), Support.BlockGallery.Enumerations.ClickBehaviourEnum.None);
+            this.ClickBehaviour = info.AttributeValue(nameof(this.ClickBehaviour), ClickBehaviourEnum.None);
         }
 
         /// <summary>

@@ -362,7 +362,7 @@ namespace Support.BlockGallery.Blocks.BaseBlocks
                     this.AddPort("Input" + i,
                                     BlockPortDirection.Input,
                                     DefaultInputPortPosition,
-                                    (i / double.Parse((NumInputPorts + 1).ToString())))
+                                    (i / (NumInputPorts + 1)))
                         .AddDigitalData();
                 }
 
@@ -371,7 +371,7 @@ namespace Support.BlockGallery.Blocks.BaseBlocks
                     this.AddPort("Output" + i,
                                     BlockPortDirection.Output,
                                     DefaultOutputPortPosition,
-                                    (i / double.Parse((NumOutputPorts + 1).ToString())))
+                                    (i / (NumOutputPorts + 1)))
                         .AddDigitalData();
                 }
             }

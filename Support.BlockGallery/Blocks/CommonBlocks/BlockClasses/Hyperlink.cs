@@ -45,8 +45,8 @@ namespace Support.BlockGallery.Blocks.CommonBlocks.BlockClasses
         {
             base.SerializeBlockInformation(info);
 
-            info.AddAttribute(nameof(this.HyperlinkUri), this.HyperlinkUri?.ToString());
-            info.AddAttribute(nameof(this.DisplayUri), this.DisplayUri?.ToString());
+            info.AddAttribute(nameof(this.HyperlinkUri), this.HyperlinkUri);
+            info.AddAttribute(nameof(this.DisplayUri), this.DisplayUri);
         }
 
         /// <summary>
