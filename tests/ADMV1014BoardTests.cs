@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs of EVAL-ADMV1014 (AD5601 control DAC, ADMV1014 chip), loaded through the EvaluationHost as the example loads it.
+    /// EVAL-ADMV1014 at work (AD5601 control DAC, ADMV1014 chip), loaded through the EvaluationHost as the example loads it.
     /// </summary>
     public class ADMV1014BoardTests
     {

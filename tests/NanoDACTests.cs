@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Jobs of the NanoDAC chips on their evaluation boards, loaded through the EvaluationHost as the example loads them.
+    /// The NanoDAC chips at work on their evaluation boards, loaded through the EvaluationHost as the example loads them.
     /// </summary>
     public class NanoDACTests
     {
