@@ -63,13 +63,13 @@ namespace Chip.NanoDAC
         
         private void UpdateInputRegisters(NanoDACChip chip)
         {
-            DeviceSequenceTransaction inputdefualtsequence = null;
-            if (!chip.Sequences.TryGetSequence(NanoDACSequenceId.ReadbackInputRegister, out inputdefualtsequence))
+            DeviceSequenceTransaction readbackSequence = null;
+            if (!chip.Sequences.TryGetSequence(NanoDACSequenceId.ReadbackInputRegister, out readbackSequence))
             {
                 throw new Exception<ResolveExceptionArgs>(new ResolveExceptionArgs(), "Could not resolve sequence for NanoDAC");
             }
-            TransactionManager.ExecuteTransaction(inputdefualtsequence);
-            inputdefualtsequence.TryThrow();
+            TransactionManager.ExecuteTransaction(readbackSequence);
+            readbackSequence.TryThrow();
         }
     }
 }
